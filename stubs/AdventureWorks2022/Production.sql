@@ -1,0 +1,7 @@
+CREATE TABLE Production.Product
+(
+    ProductID INTEGER PRIMARY KEY,
+    Name TEXT NOT NULL UNIQUE COLLATE NOCASE,
+    ListPrice REAL NOT NULL,
+    ProductNumber TEXT NOT NULL UNIQUE
+);
