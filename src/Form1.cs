@@ -1,5 +1,6 @@
 using Microsoft.Data.SqlClient;
 using System.Data;
+using System.Text.RegularExpressions;
 
 namespace SqlInjectionTabbedDemo
 {
@@ -117,12 +118,12 @@ namespace SqlInjectionTabbedDemo
                     }
                     else
                     {
-                        view.RowFilter = $"Name LIKE '%{userInput.Replace("'", "''")}%'";
+                        view.RowFilter = $"Name LIKE '%{Regex.Replace(userInput, @"[\[\]*%]", "[$0]").Replace("'", "''")}%'";
                     }
                 }
                 else
                 {
-                    view.RowFilter = $"Name LIKE '%{userInput.Replace("'", "''")}%'";
+                    view.RowFilter = $"Name LIKE '%{Regex.Replace(userInput, @"[\[\]*%]", "[$0]").Replace("'", "''")}%'";
                 }
             }
 
